@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ChartboostSDK;
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class Menu : MonoBehaviour
 {
@@ -333,7 +332,7 @@ public partial class Menu : MonoBehaviour
 			SoundScript.PlaySound(SoundScript.Button);
 		}
 
-		StartCoroutine(ClickButton(click_go, click_go.name));
+		StartCoroutine(Click_Go(click_go, click_go.name));
 	}
 
 	void CheckDisableButtonHovers()

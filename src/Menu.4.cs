@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Text;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Random = UnityEngine.Random;
 using Object = UnityEngine.Object;
-using P31RestKit;
 using jsonFx = JsonFx.Json;
 
 public partial class Menu : MonoBehaviour {

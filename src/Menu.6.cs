@@ -4,7 +4,6 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using UnityEngine.Networking;
 using JsonFx.Json;
 using Colorful;
@@ -149,7 +148,7 @@ public partial class Menu : MonoBehaviour
 			Main.current_car_id = Main.current_level.id - 1;
 		}
 
-		StartCoroutine (StartRace());
+		StartCoroutine (UpdateGarage());
 	}
 
 	IEnumerator StartRace()

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine.SocialPlatforms;
-using UnityEngine.UI;
 using JsonFx.Json;
 
 public partial class Menu : MonoBehaviour {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using JsonFx.Json;
 using UnityEngine;
-using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 public partial class Menu : MonoBehaviour

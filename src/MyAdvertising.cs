@@ -2,7 +2,6 @@ using UnityEngine;
 using GoogleMobileAds.Api;
 using UnityEngine.Advertisements;
 using ChartboostSDK;
-using AdUnionPlugin;
 
 /// <summary>
 /// Picks Unity Ads or Chartboost for interstitials and grants the pending reward_type when a
