@@ -467,7 +467,7 @@ public partial class Menu : MonoBehaviour {
         // goes negative.
         int c = Mathf.Clamp(GetCoins() + value, 0, MaxCoins());
 		Main.SET_SecurePlayersPrefs("co", c);
-		if (this.is_garage) {
+		if (is_garage) {
 			coins_label.Anim();
 			// In the garage this rebuilds the whole garage, because affordability and buy arrows
 			// depend on the balance.

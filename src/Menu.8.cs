@@ -255,7 +255,7 @@ public partial class Menu : MonoBehaviour
 				break;
 				
 			case "item_ok":
-				BuyItem();
+				BuyItem(false);
 				break;
 			
 			case "item_ok_rewarded":
@@ -414,7 +414,7 @@ public partial class Menu : MonoBehaviour
 							upgrade_rewarded_car_id = Main.current_car_id;
 						}
 						
-						ResetUpgradeRewardedItem();
+						ResetUpgradeRewardedItem(true);
 						
 						RefreshGarage();
 					}

@@ -1,0 +1,1 @@
+public enum CarName { Veteran = 0, Slogger = 2 }

@@ -1,0 +1,1 @@
+public enum FinishType { usual, space_rocket }

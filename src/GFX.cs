@@ -1,0 +1,1 @@
+public enum GFX { LOW, HIGH, ULTRA }

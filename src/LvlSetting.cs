@@ -1,0 +1,1 @@
+public enum LvlSetting { LVL_FOREST, LVL_WINTER }

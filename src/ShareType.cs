@@ -1,0 +1,1 @@
+public enum ShareType { to_facebook, to_vk, to_disk }

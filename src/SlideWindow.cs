@@ -1,0 +1,1 @@
+public enum SlideWindow { Show, Hide }

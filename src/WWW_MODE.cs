@@ -1,0 +1,1 @@
+public enum WWW_MODE { REFRESH_PROFILE, SAVE_RESULTS }

@@ -1,0 +1,74 @@
+// Stand-in for the Chartboost ads SDK (the ad network is not here): ads are always available, shown and closed at once.
+using System;
+
+namespace ChartboostSDK
+{
+	public class CBLocation
+	{
+		public static readonly CBLocation Default = new CBLocation("Default");
+		readonly string name;
+		CBLocation(string name) { this.name = name; }
+		public override string ToString() { return name; }
+	}
+
+	public enum CBImpressionError { Internal, NoAdFound, SessionNotStarted }
+
+	public static class Chartboost
+	{
+		public static event Action<bool> didInitialize;
+		public static event Action<CBLocation, CBImpressionError> didFailToLoadInterstitial, didFailToLoadRewardedVideo;
+		public static event Action<CBLocation> didDismissInterstitial, didCloseInterstitial, didClickInterstitial, didCacheInterstitial, didDisplayInterstitial;
+		public static event Action<CBLocation> willDisplayVideo, didDismissRewardedVideo, didCloseRewardedVideo, didClickRewardedVideo, didCacheRewardedVideo, didDisplayRewardedVideo;
+		public static event Action<CBLocation, int> didCompleteRewardedVideo;
+
+		public const int reward = 1;
+		static bool initialized, auto_cache = true, interstitial_ready, rewarded_ready;
+
+		public static void Create()
+		{
+			initialized = true;
+			didInitialize?.Invoke(true);
+		}
+		public static bool isInitialized() { return initialized; }
+		public static void setAutoCacheAds(bool autoCacheAds) { auto_cache = autoCacheAds; }
+		public static bool isImpressionVisible() { return false; }
+		public static bool hasInterstitial(CBLocation location) { return interstitial_ready; }
+		public static bool hasRewardedVideo(CBLocation location) { return rewarded_ready; }
+
+		public static void cacheInterstitial(CBLocation location)
+		{
+			if (!initialized) { didFailToLoadInterstitial?.Invoke(location, CBImpressionError.SessionNotStarted); return; }
+			interstitial_ready = true;
+			didCacheInterstitial?.Invoke(location);
+		}
+
+		public static void cacheRewardedVideo(CBLocation location)
+		{
+			if (!initialized) { didFailToLoadRewardedVideo?.Invoke(location, CBImpressionError.SessionNotStarted); return; }
+			rewarded_ready = true;
+			didCacheRewardedVideo?.Invoke(location);
+		}
+
+		public static void showInterstitial(CBLocation location)
+		{
+			if (!initialized || !interstitial_ready) { didFailToLoadInterstitial?.Invoke(location, initialized ? CBImpressionError.NoAdFound : CBImpressionError.SessionNotStarted); return; }
+			interstitial_ready = false;
+			Console.WriteLine("[chartboost] interstitial at " + location);
+			didDisplayInterstitial?.Invoke(location);
+			didCloseInterstitial?.Invoke(location);
+			if (auto_cache) cacheInterstitial(location);
+		}
+
+		public static void showRewardedVideo(CBLocation location)
+		{
+			if (!initialized || !rewarded_ready) { didFailToLoadRewardedVideo?.Invoke(location, initialized ? CBImpressionError.NoAdFound : CBImpressionError.SessionNotStarted); return; }
+			rewarded_ready = false;
+			Console.WriteLine("[chartboost] rewarded video at " + location);
+			willDisplayVideo?.Invoke(location);
+			didDisplayRewardedVideo?.Invoke(location);
+			didCompleteRewardedVideo?.Invoke(location, reward);
+			didCloseRewardedVideo?.Invoke(location);
+			if (auto_cache) cacheRewardedVideo(location);
+		}
+	}
+}

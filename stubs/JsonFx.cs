@@ -1,0 +1,8 @@
+// Stand-in for the JsonFx library: JsonReader.Deserialize hands on to System.Text.Json.
+namespace JsonFx.Json
+{
+	public class JsonReader
+	{
+		public static T Deserialize<T>(string value) { return System.Text.Json.JsonSerializer.Deserialize<T>(value); }
+	}
+}

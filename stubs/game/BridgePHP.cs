@@ -1,0 +1,86 @@
+// Stand-in for the game's server connection (the server is not here): the server copy of the saves is a local file.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using UnityEngine;
+
+public class BridgePHP : MonoBehaviour
+{
+	public class Player { public int country_id; }
+
+	public static BridgePHP I;
+	public static SN_PLATFORM sn = Enum.Parse<SN_PLATFORM>(Environment.GetEnvironmentVariable("GAME_STORE") ?? "GOOGLE_PLAY", true);
+	public static string sid = string.Empty, auth_key = string.Empty;
+	public static bool is_loading, is_need_sync_save_progress, is_can_save_lower_progress_to_server;
+	public static Dictionary<string, int> save_keys_and_values = new Dictionary<string, int>();
+	public static string save_json = string.Empty, save_time = string.Empty;
+	public static Player player = new Player();
+
+	public Transform www_global_loading;
+	bool is_started;
+
+	static string SavesFile() { return Environment.GetEnvironmentVariable("GAME_SERVER_SAVES") ?? "server_saves.json"; }
+
+	void Awake() { I = this; }
+
+	// The server copy is compared once the main menu is up (the menu has read its prefs by then).
+	void Update()
+	{
+		if (is_started || Menu.I == null || WindowGUI.current != Menu.I.w_main_menu) return;
+		is_started = true;
+		StartUser(WWW_MODE.REFRESH_PROFILE);
+		if (is_need_sync_save_progress) Menu.I.CheckSaveWindow();
+	}
+
+	public void StartUser(WWW_MODE mode)
+	{
+		string file = SavesFile();
+		if (mode == WWW_MODE.SAVE_RESULTS)
+		{
+			string time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+			File.WriteAllText(file, "{\"time\":\"" + time + "\",\"saves\":" + Menu.I.GETSaves() + "}");
+			Main.DebugLog("BridgePHP: saves stored on the server at " + time);
+		}
+		else
+		{
+			save_json = save_time = string.Empty;
+			is_need_sync_save_progress = false;
+			if (!File.Exists(file)) return;
+			using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file));
+			string json = doc.RootElement.GetProperty("saves").GetRawText();
+			if (SameSaves(json, Menu.I.GETSaves())) return;
+			save_json = json;
+			save_time = doc.RootElement.GetProperty("time").GetString();
+			is_need_sync_save_progress = true;
+		}
+	}
+
+	// A key missing on one side counts as 0, as GET_NormalPlayersPrefsInt reads it.
+	static bool SameSaves(string a, string b)
+	{
+		var x = JsonSerializer.Deserialize<Dictionary<string, int>>(a);
+		var y = JsonSerializer.Deserialize<Dictionary<string, int>>(b);
+		foreach (string key in x.Keys.Union(y.Keys))
+			if (x.GetValueOrDefault(key) != y.GetValueOrDefault(key)) return false;
+		return true;
+	}
+
+	public void SocialLogin()
+	{
+		Social.localUser.Authenticate(success =>
+		{
+			Main.DebugLog("BridgePHP: Google Play sign-in " + (success ? "done" : "failed"));
+			if (Menu.I != null) Menu.I.GooglePlayServiceToggle(false);
+		});
+	}
+
+	public void GooglePlaySignOut()
+	{
+		Social.localUser.SignOut();
+		if (Menu.I != null) Menu.I.GooglePlayServiceToggle(false);
+	}
+
+	public void SyncAchievements() { Main.DebugLog("BridgePHP: achievements sent"); }
+}
