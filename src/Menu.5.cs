@@ -182,7 +182,7 @@ public partial class Menu : MonoBehaviour
         {
             time = Mathf.Clamp(time + Time.deltaTime, 0, duration);
             float delta = time / duration;
-            lvl_panel_tr.localPosition = Vector3.Lerp(type == SlideWindow.Show ? lvl_panel_hide_pos : lvl_panel_show_pos, type == SlideWindow.Show ? lvl_panel_show_pos : lvl_panel_hide_pos, type == SlideWindow.Show ? delta : 1 - delta);
+            lvl_panel_tr.localPosition = Vector3.Lerp(type == SlideWindow.Show ? lvl_panel_hide_pos : lvl_panel_show_pos, type == SlideWindow.Show ? lvl_panel_show_pos : lvl_panel_hide_pos, delta);
             yield return new WaitForSeconds(Time.deltaTime);
         }
     }

@@ -4,12 +4,14 @@ using UnityEngine;
 
 public class Adunion4Unity
 {
-	public static Adunion4Unity Instance = new Adunion4Unity();
+	static Adunion4Unity instance;
+	public static Adunion4Unity Instance => instance ??= new Adunion4Unity();
 	public static bool coinsIcon, garageShow = true;
 	public static int icon_car_id = 1;
 	public string video_icon;
 	bool icon_tapped;
 
+	// The car the service offers a free unlock video for (test/host may set icon_car_id).
 	public static int ShowIconCar() { return icon_car_id; }
 
 	public void ShowVideoAd(string id)
@@ -66,7 +68,8 @@ public class AdunionVideo : MonoBehaviour
 
 public class AdVedioCallBack
 {
-	public static AdVedioCallBack Instance = new AdVedioCallBack();
+	static AdVedioCallBack instance;
+	public static AdVedioCallBack Instance => instance ??= new AdVedioCallBack();
 	public static bool pause, garage;
 	Action callback;
 
@@ -82,7 +85,8 @@ public class AdVedioCallBack
 
 public class AdPayCallback
 {
-	public static AdPayCallback Instance = new AdPayCallback();
+	static AdPayCallback inst;
+	public static AdPayCallback Instance => inst ??= new AdPayCallback();
 	Action<int> callback;
 
 	public void SetCallback(Action<int> callback) { this.callback = callback; }

@@ -17,12 +17,15 @@ namespace ChartboostSDK
 	{
 		public static event Action<bool> didInitialize;
 		public static event Action<CBLocation, CBImpressionError> didFailToLoadInterstitial, didFailToLoadRewardedVideo;
-		public static event Action<CBLocation> didDismissInterstitial, didCloseInterstitial, didClickInterstitial, didCacheInterstitial, didDisplayInterstitial;
-		public static event Action<CBLocation> willDisplayVideo, didDismissRewardedVideo, didCloseRewardedVideo, didClickRewardedVideo, didCacheRewardedVideo, didDisplayRewardedVideo;
+		public static event Action<CBLocation> didDismissInterstitial, didCloseInterstitial, didCacheInterstitial, didDisplayInterstitial;
+		public static event Action<CBLocation> willDisplayVideo, didDismissRewardedVideo, didCloseRewardedVideo, didCacheRewardedVideo, didDisplayRewardedVideo;
+#pragma warning disable CS0067 // nobody clicks an ad here
+		public static event Action<CBLocation> didClickInterstitial, didClickRewardedVideo;
+#pragma warning restore CS0067
 		public static event Action<CBLocation, int> didCompleteRewardedVideo;
 
 		public const int reward = 1;
-		static bool initialized, auto_cache = true, interstitial_ready, rewarded_ready;
+		static bool initialized, auto_cache_off, interstitial_ready, rewarded_ready;
 
 		public static void Create()
 		{
@@ -30,7 +33,7 @@ namespace ChartboostSDK
 			didInitialize?.Invoke(true);
 		}
 		public static bool isInitialized() { return initialized; }
-		public static void setAutoCacheAds(bool autoCacheAds) { auto_cache = autoCacheAds; }
+		public static void setAutoCacheAds(bool autoCacheAds) { auto_cache_off = !autoCacheAds; }
 		public static bool isImpressionVisible() { return false; }
 		public static bool hasInterstitial(CBLocation location) { return interstitial_ready; }
 		public static bool hasRewardedVideo(CBLocation location) { return rewarded_ready; }
@@ -55,8 +58,9 @@ namespace ChartboostSDK
 			interstitial_ready = false;
 			Console.WriteLine("[chartboost] interstitial at " + location);
 			didDisplayInterstitial?.Invoke(location);
+			didDismissInterstitial?.Invoke(location);
 			didCloseInterstitial?.Invoke(location);
-			if (auto_cache) cacheInterstitial(location);
+			if (!auto_cache_off) cacheInterstitial(location);
 		}
 
 		public static void showRewardedVideo(CBLocation location)
@@ -67,8 +71,9 @@ namespace ChartboostSDK
 			willDisplayVideo?.Invoke(location);
 			didDisplayRewardedVideo?.Invoke(location);
 			didCompleteRewardedVideo?.Invoke(location, reward);
+			didDismissRewardedVideo?.Invoke(location);
 			didCloseRewardedVideo?.Invoke(location);
-			if (auto_cache) cacheRewardedVideo(location);
+			if (!auto_cache_off) cacheRewardedVideo(location);
 		}
 	}
 }

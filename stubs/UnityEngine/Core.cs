@@ -161,8 +161,6 @@ namespace UnityEngine
 		public Vector3 right => rotation * Vector3.right;
 		public Vector3 up => rotation * Vector3.up;
 		public Vector3 forward => rotation * Vector3.forward;
-		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
 		public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 
 		public void SetParent(Transform p) => SetParent(p, true);
@@ -237,7 +235,6 @@ namespace UnityEngine
 		public static float frame_time = 0.02f;
 		public static bool quit_requested;
 		public static List<string> opened_urls = new List<string>();
-		public static string resources_dir = AppContext.BaseDirectory + "Resources";
 
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -246,12 +243,11 @@ namespace UnityEngine
 		internal static List<Object> to_destroy = new List<Object>();
 		internal static HashSet<KeyCode> keys = new HashSet<KeyCode>(), next_keys = new HashSet<KeyCode>();
 		internal static Touch? touch, next_touch;
-		internal static double realtime;
+		internal static double realtime, game_time;
 		internal static int frame_no;
 		internal static bool in_frame, building_scene, loading;
 		internal static int prefab_depth;
 		internal static int? pending_load;
-		internal static Scene active_scene;
 		static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
 		static readonly Dictionary<string, Func<GameObject>> prefab_builders = new Dictionary<string, Func<GameObject>>();
 		static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
@@ -267,8 +263,7 @@ namespace UnityEngine
 			objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); to_destroy.Clear();
 			scenes.Clear(); prefab_builders.Clear(); prefabs.Clear();
 			keys.Clear(); next_keys.Clear(); touch = next_touch = null;
-			realtime = 0; frame_no = 0; in_frame = building_scene = loading = false; prefab_depth = 0; pending_load = null;
-			active_scene = default;
+			realtime = game_time = 0; frame_no = 0; in_frame = building_scene = loading = false; prefab_depth = 0; pending_load = null;
 			Time.time = 0; Time.deltaTime = frame_time; Time.timeScale = 1f; Time.frameCount = 0;
 			AudioListener.volume = 1f;
 			Screen.Reset();
@@ -350,7 +345,8 @@ namespace UnityEngine
 				in_frame = false;
 				realtime += frame_time;
 				Time.deltaTime = frame_time * Time.timeScale;
-				Time.time += Time.deltaTime;
+				game_time += frame_time * Time.timeScale;
+				Time.time = (float)game_time;
 				Time.frameCount++;
 			}
 		}
@@ -371,13 +367,12 @@ namespace UnityEngine
 			foreach (var go in objects.ToArray())
 				if (!go.destroyed && go.transform.parent == null && !go.keep) DestroyNow(go);
 			Compact();
-			active_scene = new Scene(index, scenes[index].name);
 			building_scene = true;
 			try { scenes[index].build(); }
 			finally { building_scene = false; }
-			foreach (var b in behaviours.ToArray()) Refresh(b);
-			loading = false;
-			SceneManager.FireLoaded(active_scene);
+			try { foreach (var b in behaviours.ToArray()) Refresh(b); }
+			finally { loading = false; }
+			SceneManager.FireLoaded(new Scene(index, scenes[index].name));
 		}
 
 		internal static Object LoadPrefab(string path)
@@ -600,7 +595,6 @@ namespace UnityEngine.SceneManagement
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 		internal static void ClearEvents() => sceneLoaded = null;
 		internal static void FireLoaded(Scene s) => sceneLoaded?.Invoke(s, LoadSceneMode.Single);
-		public static Scene GetActiveScene() => Engine.active_scene;
 		public static void LoadScene(int sceneBuildIndex) => Engine.LoadScene(sceneBuildIndex);
 		public static void LoadScene(string sceneName)
 		{

@@ -17,7 +17,7 @@ namespace UnityEngine
 
 	public struct Resolution
 	{
-		public int width, height, refreshRate;
+		public int width, height;
 	}
 
 	public static class Screen
@@ -25,7 +25,7 @@ namespace UnityEngine
 		public static int width { get; private set; } = 1280;
 		public static int height { get; private set; } = 720;
 		public static bool fullScreen { get; set; } = true;
-		public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+		public static Resolution currentResolution => new Resolution { width = width, height = height };
 		public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
 		internal static void Reset() => SetResolution(1280, 720, true);
 	}
@@ -70,25 +70,9 @@ namespace UnityEngine
 		public static void Save() => File.WriteAllText(file_path, JsonSerializer.Serialize(D, new JsonSerializerOptions { WriteIndented = true }));
 	}
 
-	public class TextAsset : Object
-	{
-		public string text { get; }
-		public TextAsset(string text) { this.text = text; }
-	}
-
 	public static class Resources
 	{
-		public static Object Load(string path)
-		{
-			Object o = Engine.LoadPrefab(path);
-			if (o != null) return o;
-			string dir = Path.Combine(Engine.resources_dir, Path.GetDirectoryName(path) ?? "");
-			if (!Directory.Exists(dir)) return null;
-			foreach (string f in Directory.GetFiles(dir, Path.GetFileName(path) + ".*"))
-				return new TextAsset(File.ReadAllText(f)) { name = Path.GetFileName(path) };
-			return null;
-		}
-		public static T Load<T>(string path) where T : Object => Load(path) as T;
+		public static Object Load(string path) => Engine.LoadPrefab(path);
 	}
 
 	public static class Debug

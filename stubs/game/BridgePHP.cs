@@ -11,19 +11,32 @@ public class BridgePHP : MonoBehaviour
 	public class Player { public int country_id; }
 
 	public static BridgePHP I;
-	public static SN_PLATFORM sn = Enum.Parse<SN_PLATFORM>(Environment.GetEnvironmentVariable("GAME_STORE") ?? "GOOGLE_PLAY", true);
-	public static string sid = string.Empty, auth_key = string.Empty;
+	static SN_PLATFORM? store;
+	// The store build: GAME_STORE (an SN_PLATFORM name), read on first use; a test may set it.
+	public static SN_PLATFORM sn
+	{
+		get => store ??= Enum.Parse<SN_PLATFORM>(Environment.GetEnvironmentVariable("GAME_STORE") ?? "GOOGLE_PLAY", true);
+		set => store = value;
+	}
+	public static string sid, auth_key, save_json, save_time;
 	public static bool is_loading, is_need_sync_save_progress, is_can_save_lower_progress_to_server;
-	public static Dictionary<string, int> save_keys_and_values = new Dictionary<string, int>();
-	public static string save_json = string.Empty, save_time = string.Empty;
-	public static Player player = new Player();
+	public static Dictionary<string, int> save_keys_and_values;
+	public static Player player;
 
 	public Transform www_global_loading;
 	bool is_started;
 
 	static string SavesFile() { return Environment.GetEnvironmentVariable("GAME_SERVER_SAVES") ?? "server_saves.json"; }
 
-	void Awake() { I = this; }
+	// No session with the server: nobody is signed in to it.
+	void Awake()
+	{
+		I = this;
+		sid = auth_key = save_json = save_time = string.Empty;
+		is_loading = is_need_sync_save_progress = is_can_save_lower_progress_to_server = false;
+		save_keys_and_values = new Dictionary<string, int>();
+		player = new Player();
+	}
 
 	// The server copy is compared once the main menu is up (the menu has read its prefs by then).
 	void Update()
