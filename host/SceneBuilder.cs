@@ -106,7 +106,7 @@ public class SceneBuilder
 	public static SceneBuilder Boot()
 	{
 		Engine.Reset();
-		foreach (Type t in typeof(Menu).Assembly.GetTypes().Concat(typeof(Adunion4Unity).Assembly.GetTypes().Where(t => t.Namespace == null)))
+		foreach (Type t in typeof(Menu).Assembly.GetTypes().Concat(typeof(Adunion4Unity).Assembly.GetTypes().Where(t => t.Namespace == null || !t.Namespace.StartsWith("UnityEngine"))))
 		{
 			if (t.ContainsGenericParameters) continue;
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -215,7 +215,7 @@ namespace UnityEngine
 		}
 
 		public void Invoke(string methodName, float time) =>
-			Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, due = Time.time + time, frame = Engine.YieldFrame });
+			Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, due = Time.time + time, frame = Engine.frame_no });
 	}
 
 	public class YieldInstruction { }
@@ -254,9 +254,6 @@ namespace UnityEngine
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
 		internal class Invocation { public MonoBehaviour owner; public string method; public float due; public int frame; }
-
-		// A yield resumes in a frame numbered above this one: inside a frame, the next frame; outside, the coming one.
-		internal static int YieldFrame => frame_no;
 
 		public static void Reset()
 		{
@@ -506,7 +503,7 @@ namespace UnityEngine
 				}
 				if (e.Current is IEnumerator inner) { co.stack.Push(inner); continue; }
 				co.wait = e.Current;
-				co.frame = YieldFrame;
+				co.frame = frame_no; // resumes in a later frame: the next one, or the coming one when outside a frame
 				if (co.wait is WaitForSeconds w) co.until = Time.time + w.seconds;
 				return;
 			}
