@@ -34,7 +34,7 @@ public class Main : MonoBehaviour
 
 	// Lines of the on-screen log (Menu.test_logs) kept while logs are on.
 	const int max_log_lines = 12;
-	const string hash_salt = "zr_prefs_7f3a";
+	const string hash_salt = "prefs_7f3a";
 
 	void Awake()
 	{
