@@ -60,7 +60,7 @@ public class SceneBuilder
 		"complete_main_block:complete_default complete_surv complete_distance complete_kill complete_coins complete_points complete_title complete_time complete_delta complete_hp complete_stars;" +
 		"w_gameplay:butt_accel butt_fire butt_nitro butt_pause butt_tilt speed_ ammo_ gun_ammo hp_block hp_bar hp_damage fuel_block fuel_bar fuel_icon nitro_ car_progress progress_dist header_ hints_ coins_label_gameplay;" +
 		"w_donate:donate_ offer_wall;w_garage:donate_button car_ arrow_car upgrades_ decals_ butt_go capture_video starter_pack_block coins_label coins_additional hp_contoller;" +
-		"car_locked_block:car_locked_label car_create_price car_buy;car_hp_block:car_hp_value car_hp_progress;upgrades_panel_main:upgrades_panel decals_panel;" +
+		"car_locked_block:car_locked_label car_buy;car_buy:car_create_price;car_hp_block:car_hp_value car_hp_progress;upgrades_panel_main:upgrades_panel decals_panel;" +
 		"w_fuel_low:donate_button_fuel_low rewarded_fuel;w_garage_no_money:no_money;w_item_buy:item_ buy_;w_bad_car:recommended_car_name_garage;w_help:help_;" +
 		"help_page_0:help_accel;help_page_1:help_fire;help_page_2:help_nitro;help_page_3:help_tilt;help_page_4:help_text help_block;" +
 		"w_settings:notification_ post_effects vibration_ fps_toggle graphics_ game_center_toggle google_play_toggle facebook_toggle twitter_toggle restore_purchase_butt sync_hint tilt_ setting_lang;" +
@@ -433,7 +433,7 @@ public class SceneBuilder
 			si.is_decal = is_decal;
 			si.decal_id = is_decal ? name[2] - '0' : 0;
 			string key = is_decal ? "DECAL" : name.ToUpperInvariant();
-			si.translate_name_key = "ITEM_" + key;
+			si.translate_name_key = "ITEM_" + key + (is_decal ? "_" + si.decal_id : "");
 			si.translate_desc_key = "ITEM_" + key + "_DESC";
 			si.analytics_item_type = is_decal ? "Decal" : "Upgrade";
 			si.is_need_respawn_car = true;
@@ -641,6 +641,7 @@ public class SceneBuilder
 		Renderer r = t.GetComponent<Renderer>();
 		if (seen && t.name.Contains("cross_")) sb.Append(t.name).Append(": shown\n");
 		if (seen && t.name.EndsWith("_lamp") && r != null) sb.Append(t.name).Append(": ").Append(r.material.name.Replace(" (Instance)", "")).Append('\n');
+		if (seen && t.name == "tilt_icon" && r != null && r.material.mainTexture != null) sb.Append(t.name).Append(": ").Append(r.material.mainTexture.name).Append('\n');
 		if (tm != null && !string.IsNullOrEmpty(tm.text)) sb.Append(t.name).Append(": ").Append(tm.text.Replace("\r", "").Replace("\n", " | ")).Append('\n');
 		foreach (Transform c in t) Texts(c, sb, cam);
 	}

@@ -55,6 +55,7 @@ public class MyAdvertising : MonoBehaviour {
     adv_partner = (AdvPartner)rnd;
     if(Menu.is_adv_show_interstitial) {
       ChartboostInit();
+      UnityAdsInit();
     }
 
     Main.DebugLog("MyAdvertising Init(), Adv: " + adv_partner);

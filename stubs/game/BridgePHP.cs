@@ -70,10 +70,12 @@ public class BridgePHP : MonoBehaviour
 		}
 	}
 
-	// A key missing on one side counts as 0, as GET_NormalPlayersPrefsInt reads it.
+	// A key missing on one side counts as 0, as GET_NormalPlayersPrefsInt reads it; a copy that
+	// does not parse differs (CheckSaveWindow then shows its columns as zeros).
 	static bool SameSaves(string a, string b)
 	{
-		var x = JsonSerializer.Deserialize<Dictionary<string, int>>(a);
+		Dictionary<string, int> x;
+		try { x = JsonSerializer.Deserialize<Dictionary<string, int>>(a); } catch (JsonException) { return false; }
 		var y = JsonSerializer.Deserialize<Dictionary<string, int>>(b);
 		foreach (string key in x.Keys.Union(y.Keys))
 			if (x.GetValueOrDefault(key) != y.GetValueOrDefault(key)) return false;
