@@ -127,6 +127,8 @@ public partial class Menu : MonoBehaviour {
 			car_locked_block.SetActive(false);
 			upgrades_panel_main.SetActive(true);
 			SetStatusButtonGO(butt_go, true);
+			// Levels 1 to 8 recommend cars[id - 1]; another car gets the wrong-car warning on GO.
+			butt_go_attention.SetActive(Main.current_level != null && Main.current_level.id > 0 && Main.current_level.id <= 8 && Main.current_car_id != Main.current_level.id - 1);
 			if (IsGamepadAvailable()) {
 				if (current_button == null || !current_button.activeInHierarchy) {
 					JoystickSetNextButton(butt_go);

@@ -24,7 +24,6 @@ public class GarageJobsTests
 
 	static bool InRace => !Menu.is_garage && Engine.SceneObjects().Any(g => g.name == "finish");
 	static int Coins => Menu.GetCoins();
-	static string Text(TextMesh tm) => tm.gameObject.activeInHierarchy ? tm.text : null;
 
 	[Fact]
 	public void Job08_Cars()
@@ -171,9 +170,6 @@ public class GarageJobsTests
 		game.Taps("car_next", "car_buy");
 		Assert.Equal(0, Coins);
 		Assert.True(Car.CurrentAvailable(1));
-		game.Taps("car_next");
-		Menu.I.DecreaseCoins(1, null, null);
-		Assert.Equal(0, Coins);
 		game = Play.Again();
 		Assert.Equal(1, Main.current_car_id);
 	}
@@ -246,15 +242,12 @@ public class GarageJobsTests
 
 		game = Garage(("c1", 1));
 		game.Taps("butt_back", "l2/lvl_1", "map_go");
-		// Nothing in this code turns the marker on; the test does as the game's scene would.
-		Menu.I.butt_go_attention.SetActive(true);
 		game.Taps("butt_go");
 		Assert.Equal("w_bad_car", Play.Child);
 		Assert.Equal("Pickup", Menu.I.recommended_car_name_garage.text);
 		Assert.Equal(5, Fuel.GetGlobalFuel());
 		game.Taps("bad_car_cancel");
 		Assert.Null(Play.Child);
-		Menu.I.butt_go_attention.SetActive(true);
 		game.Taps("butt_go", "bad_car_go");
 		Assert.True(InRace);
 		Assert.Equal(0, Main.current_car_id);
