@@ -15,6 +15,9 @@ public class ScreenPoser : MonoBehaviour
 		Menu.screen_posers_list.Add(this);
 	}
 
+	// A poser first woken after a resize (its window was hidden) is placed for the current screen.
+	void Start() { updatePosition(); }
+
 	public void updatePosition()
 	{
 		Camera cam = Menu.I != null ? Menu.I.cam_menu : Camera.main;

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text.Json;
 using UnityEngine;
 
@@ -70,14 +69,14 @@ public class BridgePHP : MonoBehaviour
 		}
 	}
 
-	// A key missing on one side counts as 0, as GET_NormalPlayersPrefsInt reads it; a copy that
-	// does not parse differs (CheckSaveWindow then shows its columns as zeros).
+	// The server copy's keys are compared (the device may hold more: settings and purchases kept by a
+	// sync); a key missing counts as 0; a copy that does not parse differs (CheckSaveWindow shows zeros).
 	static bool SameSaves(string a, string b)
 	{
 		Dictionary<string, int> x;
 		try { x = JsonSerializer.Deserialize<Dictionary<string, int>>(a); } catch (JsonException) { return false; }
 		var y = JsonSerializer.Deserialize<Dictionary<string, int>>(b);
-		foreach (string key in x.Keys.Union(y.Keys))
+		foreach (string key in x.Keys)
 			if (x.GetValueOrDefault(key) != y.GetValueOrDefault(key)) return false;
 		return true;
 	}
