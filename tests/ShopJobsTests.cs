@@ -199,7 +199,6 @@ public class ShopJobsTests
 		var game = Garage("GOOGLE_PLAY");
 		var adv = Menu.I.adv_contoller;
 		chartboost_volumes.Clear();
-		int unity = 0;
 		var order = "";
 		Chartboost.didDisplayInterstitial += OnDisplay;
 		try
