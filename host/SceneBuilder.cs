@@ -105,6 +105,8 @@ public class SceneBuilder
 	// the game's statics back to their first values, the scenes registered and the boot scene run.
 	public static SceneBuilder Boot()
 	{
+		// The game running before quits first, and Unity writes the prefs on quitting.
+		PlayerPrefs.Save();
 		Engine.Reset();
 		foreach (Type t in typeof(Menu).Assembly.GetTypes().Concat(typeof(Adunion4Unity).Assembly.GetTypes().Where(t => t.Namespace == null || !t.Namespace.StartsWith("UnityEngine"))))
 		{

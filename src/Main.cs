@@ -64,7 +64,6 @@ public class Main : MonoBehaviour
 	{
 		PlayerPrefs.SetInt(key, value);
 		PlayerPrefs.SetString(key + "_h", Hash(key, value));
-		PlayerPrefs.Save();
 	}
 
 	public static bool HAS_KeyPlayersPrefs(string key)
@@ -76,13 +75,11 @@ public class Main : MonoBehaviour
 	{
 		PlayerPrefs.DeleteKey(key);
 		PlayerPrefs.DeleteKey(key + "_h");
-		PlayerPrefs.Save();
 	}
 
 	public static void DELETE_ALLPlayerPrefs()
 	{
 		PlayerPrefs.DeleteAll();
-		PlayerPrefs.Save();
 	}
 
 	public static int GET_NormalPlayersPrefsInt(string key, int default_value = 0)
@@ -93,7 +90,6 @@ public class Main : MonoBehaviour
 	public static void SET_NormalPlayersPrefsString(string key, string value)
 	{
 		PlayerPrefs.SetString(key, value);
-		PlayerPrefs.Save();
 	}
 	#endregion
 
