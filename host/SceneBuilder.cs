@@ -63,7 +63,7 @@ public class SceneBuilder
 		"car_locked_block:car_locked_label car_buy;car_buy:car_create_price;car_hp_block:car_hp_value car_hp_progress;upgrades_panel_main:upgrades_panel decals_panel;" +
 		"w_fuel_low:donate_button_fuel_low rewarded_fuel;w_garage_no_money:no_money;w_item_buy:item_ buy_;w_bad_car:recommended_car_name_garage;w_help:help_;" +
 		"help_page_0:help_accel;help_page_1:help_fire;help_page_2:help_nitro;help_page_3:help_tilt;help_page_4:help_text help_block;" +
-		"w_settings:notification_ post_effects vibration_ fps_toggle graphics_ game_center_toggle google_play_toggle facebook_toggle twitter_toggle restore_purchase_butt sync_hint tilt_ setting_lang;" +
+		"notification_toggle_go:notification_toggle_lamp;w_settings:notification_ post_effects vibration_ fps_toggle graphics_ game_center_toggle google_play_toggle facebook_toggle twitter_toggle restore_purchase_butt sync_hint tilt_ setting_lang;" +
 		"google_play_toggle:google_play_toggle_;facebook_toggle:facebook_toggle_;twitter_toggle:twitter_toggle_;game_center_toggle:game_center_toggle_;" +
 		"w_restore_purchases:w_restore_purchases_label;w_about:about_ go_to_;w_saves:local_ server_;w_saves_confirm:save_confirm;" +
 		"w_multiplayer:multiplayer_;w_revive:revive_;w_adv_zd2:zd2_;w_adv_zd1:adv_block;w_cheats:player_prefs_debug test_logs;w_pause:pause_cross;w_rating:tab_");
@@ -173,6 +173,14 @@ public class SceneBuilder
 		go.transform.position = new Vector3(-6.75f + (k % 19) * 0.75f, 4.2f - (k / 19) * 0.65f, go.transform.parent != null ? go.transform.parent.position.z : 0);
 		go.transform.localScale = new Vector3(0.55f, 0.5f, 1f);
 		return go;
+	}
+
+	// A panel over the whole view that taps hit and that is never clicked (layer 21).
+	static void Blocker(GameObject go, float z)
+	{
+		go.layer = 21;
+		go.AddComponent<BoxCollider>().size = new Vector3(40f, 20f, 1f);
+		go.transform.localPosition = new Vector3(0f, 0f, z);
 	}
 
 	static Material Mat(string name)
@@ -315,11 +323,14 @@ public class SceneBuilder
 		made["cam_menu"] = cam_go;
 		Obj("w_background").AddComponent<ScreenScaler>();
 
-		// Windows: off, but the logos that the game starts on; child windows nearer the camera.
+		// Windows: off, but the logos that the game starts on; child windows nearer the camera, each
+		// (but the garage tutorial's hint) on a panel that stops taps to what lies behind.
+		menu.raycastLayers = (1 << 8) | (1 << 21);
 		foreach (FieldInfo f in typeof(Menu).GetFields().Where(f => f.FieldType == typeof(WindowGUI)))
 		{
 			GameObject w = Go(f.Name, root.transform, f.Name == "w_logos");
-			w.transform.localPosition = new Vector3(0, 0, child_windows.Contains(f.Name) ? -2 : 0);
+			w.transform.localPosition = new Vector3(0, 0, child_windows.Contains(f.Name) ? -12 : 0);
+			if (child_windows.Contains(f.Name) && f.Name != "w_garage_tutorial") Blocker(Go("window_bg", w.transform), 1f);
 			f.SetValue(menu, w.AddComponent<WindowGUI>());
 			made[f.Name] = w;
 		}
@@ -364,6 +375,9 @@ public class SceneBuilder
 		menu.childs_in_info = new[] { Obj("info_0"), Obj("info_1") };
 		foreach (GameObject g in menu.childs_in_info) g.SetActive(false);
 		foreach (string off in "loading_circle block_screen_bg incorrect_window_size Canvas_InputField test_logs facebook_controller twitter_controller butt_go_attention donate_button_attention complete_screenshot_block replay_loading rating_surv_loading".Split(' ')) Obj(off).SetActive(false);
+		// The garage's blocker: before its buttons, behind the items that its tutorial raises.
+		Blocker(menu.garage_block_bg, -1f);
+		menu.garage_block_bg.SetActive(false);
 		menu.coins_label.gameObject.AddComponent<ScreenPoser>().anchor = new Vector2(1, 1);
 		menu.grand_total_points_label.gameObject.AddComponent<ScreenPoser>().anchor = new Vector2(1, 1);
 		menu.levels_JOYSTICK = menu.levels;
@@ -408,11 +422,17 @@ public class SceneBuilder
 			GameObject l = Go("l" + i, map);
 			Level lvl = l.AddComponent<Level>();
 			GameObject point = Button("lvl_1", l.transform);
+			// The table levels 1-8 have three tasks, a star each.
+			if (i >= 1 && i <= 8)
+			{
+				lvl.stars = new Renderer[3];
+				lvl.tasks = new[] { "l" + i + "t0", "l" + i + "t1", "l" + i + "t2" };
+			}
 			Fill(lvl, l.transform, "point_ren");
 			lvl.point_ren = point.GetComponent<Renderer>();
 			lvl.id = i;
-			lvl.is_random_lvl = i >= 9 && i <= 11;
-			lvl.is_survive = i == 12 || i == 13;
+			lvl.is_random_lvl = i >= 9 && i <= 12;
+			lvl.is_survive = i == 13;
 			lvl.is_extreme = i >= 14 && i <= 21;
 			lvl.is_halloween = i == 22;
 			lvl.is_low_gravity = i == 22;
@@ -553,7 +573,7 @@ public class SceneBuilder
 			Engine.RunSeconds(tap_seconds);
 			return null;
 		}
-		Collider c = Tappable().Where(x => Title(x) == name || x.name == name).OrderBy(x => Reached(x) ? 0 : 1).FirstOrDefault();
+		Collider c = Tappable().Where(Reached).FirstOrDefault(x => Title(x) == name || x.name == name);
 		if (c == null) return "no such button: " + name;
 		Vector2 pos = cam_menu.WorldToScreenPoint(c.bounds.center);
 		Engine.SetTouch(pos, TouchPhase.Began);
@@ -609,12 +629,13 @@ public class SceneBuilder
 		return c.name == "lvl_1" || c.name == "rating_tab" ? c.transform.parent.name + "/" + c.name : c.name;
 	}
 
-	// Whether a tap on the button's centre reaches it (nothing nearer the camera covers it).
+	// Whether a tap on the button's centre reaches it (on the screen, and nothing nearer the camera covers it).
 	bool Reached(Collider c)
 	{
 		Camera cam = cam_menu;
 		if (cam == null) return false;
 		Vector3 sp = cam.WorldToScreenPoint(c.bounds.center);
+		if (!OnScreen(sp)) return false;
 		return Physics.Raycast(cam.ScreenPointToRay(sp), out RaycastHit hit, 40f, Menu.I.raycastLayers) && hit.collider == c;
 	}
 
@@ -633,15 +654,21 @@ public class SceneBuilder
 		return sb.ToString();
 	}
 
+	static bool OnScreen(Vector3 sp)
+	{
+		return sp.x >= 0 && sp.y >= 0 && sp.x <= UnityEngine.Screen.width && sp.y <= UnityEngine.Screen.height;
+	}
+
 	static void Texts(Transform t, StringBuilder sb, Camera cam)
 	{
 		if (!t.gameObject.activeSelf) return;
 		TextMesh tm = t.GetComponent<TextMesh>();
 		Vector3 sp = cam != null ? cam.WorldToScreenPoint(t.position) : Vector3.zero;
-		bool seen = sp.x >= 0 && sp.y >= 0 && sp.x <= UnityEngine.Screen.width && sp.y <= UnityEngine.Screen.height;
+		bool seen = OnScreen(sp);
 		if (!seen) tm = null;
 		Renderer r = t.GetComponent<Renderer>();
 		if (seen && t.name.Contains("cross_")) sb.Append(t.name).Append(": shown\n");
+		if (seen && t.name.StartsWith("stars_") && r != null && r.enabled) sb.Append(t.parent.name).Append('/').Append(t.name).Append(": shown\n");
 		if (seen && t.name.EndsWith("_lamp") && r != null) sb.Append(t.name).Append(": ").Append(r.material.name.Replace(" (Instance)", "")).Append('\n');
 		if (seen && t.name == "tilt_icon" && r != null && r.material.mainTexture != null) sb.Append(t.name).Append(": ").Append(r.material.mainTexture.name).Append('\n');
 		if (tm != null && !string.IsNullOrEmpty(tm.text)) sb.Append(t.name).Append(": ").Append(tm.text.Replace("\r", "").Replace("\n", " | ")).Append('\n');

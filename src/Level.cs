@@ -24,7 +24,8 @@ public class Level : MonoBehaviour
 	public Renderer point_ren;
 	public Transform cursor_trans;
 	public int pumpkins_max = 30;
-	public int current_points;
+	// The level's points, read from the prefs each time (the map may not have woken the level yet).
+	public int current_points { get { return GetCurrentPoints(); } }
 
 	// A random level's car and track are drawn once per session.
 	int random_car = -1;
@@ -35,20 +36,13 @@ public class Level : MonoBehaviour
 		return "l" + id + suffix;
 	}
 
-	void Awake()
-	{
-		current_points = Main.GET_SecurePlayersPrefs(Key(), 0);
-	}
-
 	public int GetCurrentPoints()
 	{
-		current_points = Main.GET_SecurePlayersPrefs(Key(), 0);
-		return current_points;
+		return Main.GET_SecurePlayersPrefs(Key(), 0);
 	}
 
 	public void SetPoints(int points)
 	{
-		current_points = points;
 		Main.SET_SecurePlayersPrefs(Key(), points);
 	}
 
@@ -112,8 +106,7 @@ public class Level : MonoBehaviour
 		Menu.I.UpdateMap();
 	}
 
-	// The sum of the points of the table levels 0..8; is_refresh also brings each level's
-	// current_points up to date from the prefs.
+	// The sum of the points of the table levels 0..8 (is_refresh reads them through the levels).
 	public static int GrandTotalPoints(bool is_refresh = false)
 	{
 		int total = 0;

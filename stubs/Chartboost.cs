@@ -1,4 +1,4 @@
-// Stand-in for the Chartboost ads SDK (the ad network is not here): ads are always available, shown and closed at once.
+// Stand-in for the Chartboost ads SDK (the ad network is not here): a cache call after Create always fills; an interstitial or rewarded video shows only once cached, and closes at once.
 using System;
 
 namespace ChartboostSDK

@@ -49,6 +49,7 @@ public class GarageJobsTests
 		var game = Garage(("co", 450));
 		string screen = game.Taps("arm");
 		Assert.Equal("w_item_buy", Play.Child);
+		Assert.Equal("no such button: butt_go", game.Do("butt_go"));
 		Assert.Contains("item_title: Armor 1 lvl", screen);
 		Assert.Contains("item_price: 100", screen);
 		screen = game.Taps("item_ok");
@@ -75,6 +76,9 @@ public class GarageJobsTests
 		var game = Play.WithProgress(("l0", 100), ("co", 100));
 		game.Taps("main_play", "l1/lvl_1", "map_go");
 		Assert.Equal("w_garage_tutorial", Play.Child);
+		Assert.Equal("no such button: butt_back", game.Do("butt_back"));
+		game.Taps("gun");
+		Assert.Equal(("w_item_buy", "no such button: arm"), (Play.Child, game.Do("arm")));
 		game = Play.WithProgress(("l0", 100), ("co", 99));
 		game.Taps("main_play", "l1/lvl_1", "map_go");
 		Assert.Null(Play.Child);
@@ -234,6 +238,7 @@ public class GarageJobsTests
 		var game = Garage(("gf", 0));
 		game.Taps("butt_go");
 		Assert.Equal("w_fuel_low", Play.Child);
+		Assert.Equal("no such button: fuel", game.Do("fuel"));
 		Assert.True(Menu.is_garage);
 		Assert.Equal(0, Fuel.GetGlobalFuel());
 		game.Taps("rewarded_fuel");

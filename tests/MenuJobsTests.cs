@@ -140,6 +140,7 @@ public class MenuJobsTests
 		Assert.Contains("lvl_name: Training", s);
 		Assert.Contains("tutorial_or_extreme_lvl_label: Learn how", s);
 		Assert.DoesNotContain("lvl_name", game.Taps("panel_hide"));
+		Assert.Equal("no such button: map_go", game.Do("map_go"));
 		game.Taps("l0/lvl_1", "map_go");
 		Assert.True(Loaded("race_camera"));
 		Assert.Equal("w_gameplay", Play.Window);
@@ -155,8 +156,10 @@ public class MenuJobsTests
 	[Fact]
 	public void OpenLevelsAndGrandTotalPoints()
 	{
-		var game = Play.WithProgress(("l0", 500), ("l1", 1200), ("l8", 5), ("l9", 1000));
-		Assert.Contains("grand_total_points_label: 1705", game.Taps("main_play"));
+		var game = Play.WithProgress(("l0", 500), ("l1", 1200), ("l8", 5), ("l9", 1000), ("l1t2", 1), ("l3t0", 1));
+		string screen = game.Taps("main_play");
+		Assert.Contains("grand_total_points_label: 1705", screen);
+		Assert.Equal(new[] { "l1/stars_2" }, screen.Split('\n').Where(l => l.Contains("stars_")).Select(l => l.Split(':')[0]));
 		Assert.Equal(1705, Level.GrandTotalPoints());
 		var open = Menu.I.levels.Where(l => l.point_ren.gameObject.activeSelf).Select(l => l.id);
 		Assert.Equal(new[] { 0, 1, 2, 9, 10 }, open);

@@ -42,12 +42,16 @@ public class ProfileJobsTests
 	[Fact]
 	public void SaveSyncFromTheDeviceUploadsGETSaves()
 	{
-		Play.WithProgress(("l0", 100), ("co", 300), ("d4", 1), ("pp4", 1));
+		Play.WithProgress(("l0", 100), ("l5", 10), ("co", 300), ("d4", 1), ("pp4", 1));
+		File.WriteAllText(Server, "not json");
+		Play.Again();
+		Assert.Equal(("w_saves", "0"), (Play.Window, Menu.I.server_coins.text));
 		ServerCopy("{\"co\":\"x\"}");
 		var game = Play.Again();
 		string device = Menu.I.GETSaves();
 		game.Taps("save_local", "saves_confirm_ok");
 		Assert.Equal("w_main_menu", Play.Window);
+		Assert.Contains("\"l5\":10", device);
 		Assert.Contains("\"saves\":" + device + "}", File.ReadAllText(Server));
 		Assert.Equal((300, 100, 1), (Pref("co"), Pref("l0"), Pref("d4")));
 		Play.Again();

@@ -60,12 +60,18 @@ public class BridgePHP : MonoBehaviour
 			save_json = save_time = string.Empty;
 			is_need_sync_save_progress = false;
 			if (!File.Exists(file)) return;
-			using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file));
-			string json = doc.RootElement.GetProperty("saves").GetRawText();
-			if (SameSaves(json, Menu.I.GETSaves())) return;
-			save_json = json;
-			save_time = doc.RootElement.GetProperty("time").GetString();
-			is_need_sync_save_progress = true;
+			string text = File.ReadAllText(file);
+			JsonDocument doc = null;
+			try { doc = JsonDocument.Parse(text); } catch (JsonException) { }
+			using (doc)
+			{
+				// A copy that is not JSON differs; the whole text is its saves (they do not parse).
+				string json = doc != null ? doc.RootElement.GetProperty("saves").GetRawText() : text;
+				if (SameSaves(json, Menu.I.GETSaves())) return;
+				save_json = json;
+				save_time = doc != null ? doc.RootElement.GetProperty("time").GetString() : string.Empty;
+				is_need_sync_save_progress = true;
+			}
 		}
 	}
 
