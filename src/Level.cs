@@ -106,14 +106,15 @@ public class Level : MonoBehaviour
 		Menu.I.UpdateMap();
 	}
 
-	// The sum of the points of the table levels 0..8 (is_refresh reads them through the levels).
+	// The sum of the points of the table levels 0..8. Points are always read from the prefs, so
+	// is_refresh (which its callers pass) changes nothing.
 	public static int GrandTotalPoints(bool is_refresh = false)
 	{
 		int total = 0;
 		foreach (Level lvl in Menu.I.levels)
 		{
 			if (lvl.id < 0 || lvl.id > 8) continue;
-			total += is_refresh ? lvl.GetCurrentPoints() : Main.GET_SecurePlayersPrefs("l" + lvl.id, 0);
+			total += lvl.GetCurrentPoints();
 		}
 		return total;
 	}
