@@ -206,12 +206,9 @@ public partial class Menu : MonoBehaviour {
 			if (is_anim_arrow_car_next) { arrow_car_next_ren.material.color = inactive_color; }
 			else { arrow_car_next_ren.material.color = arrow_car_orig_color; }
 
-            // Both stages lerp over the same range, so the bar runs from last_hp to current_hp
-            // twice.
+            // The bar holds at last_hp through the pause; the next stage runs it down to current_hp.
             while ((Time.realtimeSinceStartup-start_time_pause) < 2.0f) {
-                float procent = (Time.realtimeSinceStartup - start_time_pause) / 2.0f;
-                float hp_animation = Mathf.Lerp(last_hp, current_hp, procent);
-	            DrawHP((int)hp_animation, 100);
+	            DrawHP(last_hp, 100);
 				if (Time.frameCount % 30 == 0) SoundScript.PlaySound(SoundScript.Buy);
                 yield return null;
             }

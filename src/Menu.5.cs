@@ -321,7 +321,7 @@ public partial class Menu : MonoBehaviour
             no_money_window_buttons_for_preview.SetActive(false);
         }
         text = text.Replace("[x]", need_value.ToString());
-        Main.SetText(no_money_1_tm, "Do you want more gold coins? Click to watch the video for free.", 7f);
+        Main.SetText(no_money_1_tm, text, 7f);
     }
 
     private void BuyItem(bool is_free)

@@ -39,8 +39,6 @@ public partial class Menu : MonoBehaviour
 			if (cam != null)
 			{
 				VintageFast vint_fx = cam.GetComponent<VintageFast>();
-				// Switching away from ULTRA changes the clear flags but never disables the vintage
-				// effect here.
 				if (Main.GraphicsQuality == GFX.ULTRA)
 				{
 					if (vint_fx != null)
@@ -51,6 +49,10 @@ public partial class Menu : MonoBehaviour
 				}
 				else
 				{
+					if (vint_fx != null)
+					{
+						vint_fx.enabled = false;
+					}
 					cam_menu.clearFlags = CameraClearFlags.Nothing;
 				}
 			}
@@ -486,8 +488,7 @@ public partial class Menu : MonoBehaviour
 				try
 				{
 					// This replaces the dictionary that SETSaves(true) later writes into prefs, so
-					// the window must be shown only after a successful parse; on a parse error the
-					// old contents stay and the server side shows zeros.
+					// the window is shown only after a successful parse.
 					BridgePHP.save_keys_and_values = JsonReader.Deserialize<Dictionary<string, int>>(BridgePHP.save_json);
 
 					if (BridgePHP.save_keys_and_values.ContainsKey("a1c"))
@@ -519,6 +520,7 @@ public partial class Menu : MonoBehaviour
 				catch (Exception ex)
 				{
 					Main.DebugLogError("Error in SETSaves: " + ex.Message);
+					return false;
 				}
 			}
 

@@ -45,8 +45,8 @@ public class ProfileJobsTests
 		Play.WithProgress(("l0", 100), ("l5", 10), ("co", 300), ("d4", 1), ("pp4", 1));
 		File.WriteAllText(Server, "not json");
 		Play.Again();
-		Assert.Equal(("w_saves", "0"), (Play.Window, Menu.I.server_coins.text));
-		ServerCopy("{\"co\":\"x\"}");
+		Assert.Equal("w_main_menu", Play.Window);
+		ServerCopy("{\"co\":5}");
 		var game = Play.Again();
 		string device = Menu.I.GETSaves();
 		game.Taps("save_local", "saves_confirm_ok");
@@ -80,7 +80,6 @@ public class ProfileJobsTests
 			("{\"a1c\":4,\"co\":500}", Color.white, highlight, "4", "500", "0"),
 			("{\"a1c\":10,\"co\":1}", Color.white, Color.white, "10", "1", "0"),
 			("{}", Color.white, highlight, "0", "0", "0"),
-			("{\"co\":\"x\"}", Color.white, highlight, "0", "0", "0"),
 		};
 		foreach (var c in cases)
 		{

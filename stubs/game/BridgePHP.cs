@@ -76,7 +76,7 @@ public class BridgePHP : MonoBehaviour
 	}
 
 	// The server copy's keys are compared (the device may hold more: settings and purchases kept by a
-	// sync); a key missing counts as 0; a copy that does not parse differs (CheckSaveWindow shows zeros).
+	// sync); a key missing counts as 0; a copy that does not parse differs (CheckSaveWindow then shows no window).
 	static bool SameSaves(string a, string b)
 	{
 		Dictionary<string, int> x;
