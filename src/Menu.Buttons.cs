@@ -428,7 +428,7 @@ public partial class Menu : MonoBehaviour
 			
 			case "no_money_ok":
 				Adunion4Unity.Instance.ShowVideoAd("14");
-				AdVedioCallBack.Instance.SetCallback(new Action(VideoCallBack));
+				AdVedioCallBack.Instance.SetCallback(VideoCallBack);
 				break;
 			
 			case "no_money_cancel":
@@ -837,9 +837,7 @@ public partial class Menu : MonoBehaviour
                 AdVedioCallBack.garage = false;
 				if (WindowGUI.current != w_donate) donate_clicks = 0;
 				
-				bool is_offer_wall_button_show = false;
-				
-				offer_wall_button.SetActive(is_offer_wall_button_show);
+				offer_wall_button.SetActive(false);
 				
 				DonateShow(click_go);
 				

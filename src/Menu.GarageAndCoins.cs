@@ -102,8 +102,7 @@ public partial class Menu : MonoBehaviour {
 			else {
 				car_locked_block.SetActive(true);
 				car_buy.SetActive(false);
-				string lock_car_text = Translate.I.DoTranslate("LOCK_CAR_TEXT").Replace("[x]", Main.current_car_id.ToString());
-				car_locked_label.text = lock_car_text;
+				car_locked_label.text = Translate.I.DoTranslate("LOCK_CAR_TEXT").Replace("[x]", Main.current_car_id.ToString());
 				car_locked_label.gameObject.SetActive(true);
 				upgrades_panel_main.SetActive(false);
 				SetStatusButtonGO(butt_go, false);
@@ -173,9 +172,9 @@ public partial class Menu : MonoBehaviour {
 		// The fill always uses 100 as its base, whatever max_hp is; for example 45 gives a 0.45
 		// scale, and values outside 0..100 are clamped.
 		float hp_progress_perc = Mathf.Clamp(_hp/100.0f, 0.0f, 1.0f);
-		Vector3 car_hp_progress_scale = car_hp_progress.localScale;
-		car_hp_progress_scale.x = hp_progress_perc * this.car_hp_progress_scale;
-		car_hp_progress.localScale = car_hp_progress_scale;
+		Vector3 local_scale = car_hp_progress.localScale;
+		local_scale.x = hp_progress_perc * car_hp_progress_scale;
+		car_hp_progress.localScale = local_scale;
 
 		Color color = Color.Lerp(Color.red, hp_green_color_old, hp_progress_perc);
 

@@ -649,7 +649,7 @@ public partial class Menu : MonoBehaviour
 		{
 			Car.SetLastCarID(Main.current_car_id);
 		}
-		Main.instance_car = (GameObject) Instantiate(Car.Current.prefab);
+		Main.instance_car = Instantiate(Car.Current.prefab);
 
 		if (!is_garage && CarController.is_play_with_ghost)
 		{

@@ -30,15 +30,15 @@ public partial class Menu : MonoBehaviour
 		// The "GFX" pref defaults to HIGH on devices and ULTRA in the editor.
 		int gfx_quality = Main.GET_SecurePlayersPrefs("GFX", (int)gfx_temp);
 		// On Steam the quality level comes from QualitySettings instead of the pref. Any level
-		// above 2 is replaced by the default.
+		// above ULTRA is replaced by the default.
 		if (BridgePHP.sn == SN_PLATFORM.PC_STEAM) 
 		{
 			gfx_quality = QualitySettings.GetQualityLevel();
-			if (gfx_quality > 2) gfx_quality = (int)gfx_temp;
+			if (gfx_quality > (int)GFX.ULTRA) gfx_quality = (int)gfx_temp;
 		}
-		// Values above 2 are not applied, so Main.GraphicsQuality keeps its current value before
+		// Values above ULTRA are not applied, so Main.GraphicsQuality keeps its current value before
 		// SetGraphicsSettings runs.
-		if (gfx_quality <= 2) Main.GraphicsQuality = (GFX)gfx_quality;
+		if (gfx_quality <= (int)GFX.ULTRA) Main.GraphicsQuality = (GFX)gfx_quality;
 		SetGraphicsSettings(false);
 		
 		if (BridgePHP.sn == SN_PLATFORM.GOOGLE_PLAY || BridgePHP.sn == SN_PLATFORM.AMAZON) 
@@ -73,7 +73,7 @@ public partial class Menu : MonoBehaviour
 			CheckForSpecialPacks();
 		}
 		
-		AboutTacticeEffects(BridgePHP.sn == SN_PLATFORM.GOOGLE_PLAY);
+		AboutTactileEffects(BridgePHP.sn == SN_PLATFORM.GOOGLE_PLAY);
 
 		Main.isTiltWithButtons = Main.GET_SecurePlayersPrefs("isTiltWithButtons", 0) == 1;
 		Main.isFPS = Main.GET_SecurePlayersPrefs("isFPS", 0) == 1;
@@ -163,7 +163,7 @@ public partial class Menu : MonoBehaviour
 	/// Showing the vibration row moves the footer and end point down by 1.4 units each, for example
 	/// from -12 to -13.4 and from -14.6 to -16.
 	/// </summary>
-	private void AboutTacticeEffects(bool is_show)
+	private void AboutTactileEffects(bool is_show)
 	{
 		about_vibration.SetActive(is_show);
 		Vector3 temp = about_footer.localPosition;
@@ -299,7 +299,7 @@ public partial class Menu : MonoBehaviour
 		
 		if (scene.buildIndex == 0) return;
 		
-		is_garage = (scene.buildIndex == 1) ? true : false;
+		is_garage = scene.buildIndex == 1;
 		Main.DebugLog("SceneLoaded: " + scene.buildIndex + " (" + scene.name + "), is_garage: " + is_garage);
 		
 		is_tutorial_paused = false;

@@ -70,8 +70,7 @@ public partial class Menu : MonoBehaviour
 			Main.SetText(halloween_mode_desc, Translate.I.DoTranslate("HALLOWEEN_DESC"), 5);
 			if (lvl.is_low_gravity)
 			{
-				var tm = halloween_mode_desc;
-				tm.text += Environment.NewLine + Environment.NewLine + "<color=#FF6600FF>" + Translate.I.DoTranslate("BONUS") + ":</color> "
+				halloween_mode_desc.text += Environment.NewLine + Environment.NewLine + "<color=#FF6600FF>" + Translate.I.DoTranslate("BONUS") + ":</color> "
 					+ Translate.I.DoTranslate("LOW_GRAVITY") + "!";
 			}
 		}
@@ -423,11 +422,11 @@ public partial class Menu : MonoBehaviour
             for (int i = 0; i < help_items.Length; i++)
             {
                 var pos = block_length + Vector3.right * (i - (help_items.Length * 0.5f) + (help_items.Length % 2 == 0 ? 0.5f : 0)) * distance;
-                GameObject point_big = Instantiate(help_point_big_prefab, pos, Quaternion.identity) as GameObject;
+                GameObject point_big = Instantiate(help_point_big_prefab, pos, Quaternion.identity);
                 point_big.transform.SetParent(help_points_container.transform);
                 if (i == help_page_index)
                 {
-                    GameObject point_small = Instantiate(help_point_small_prefab, pos - Vector3.forward * 1f, Quaternion.identity) as GameObject;
+                    GameObject point_small = Instantiate(help_point_small_prefab, pos - Vector3.forward * 1f, Quaternion.identity);
                     point_small.transform.SetParent(help_points_container.transform);
                 }
             }
@@ -575,7 +574,7 @@ public partial class Menu : MonoBehaviour
         if (achievements_progress != null)
         {
             var p = achievements_progress.localScale;
-            p.x = ach_progress_bar_scale_x * ((float)status_count / (float)achievements.Length);
+            p.x = ach_progress_bar_scale_x * ((float)status_count / achievements.Length);
             achievements_progress.localScale = p;
         }
         if (!is_garage) complete_ach_unlock.SetActive(status_count > Achievement.total_completed);
@@ -659,7 +658,7 @@ public partial class Menu : MonoBehaviour
     {
         if (is_toggle)
         {
-            if (value == (-1))
+            if (value == -1)
             {
                 if (MyNotifications.is_active < 1)
                 {

@@ -10,7 +10,7 @@ public partial class Menu : MonoBehaviour {
   /// Fuel is checked first. The wrong-car window appears only while the attention button is active
   /// and the player has not yet gone past the warning.
   /// </summary>
-  IEnumerator UpdateGarage() {
+  IEnumerator GoToRace() {
     if(Fuel.GetGlobalFuel() <= 0) {
       w_fuel_low.Show();
       FuelRewardCheckButton();

@@ -14,11 +14,10 @@ public partial class Menu : MonoBehaviour
 	{
 		if (is_toggle)
 		{
-			// Cycles LOW, HIGH, ULTRA, then back to LOW; this assumes those enum values are 0, 1
-			// and 2.
-			if ((int)Main.GraphicsQuality < 2)
+			// Cycles LOW, HIGH, ULTRA, then back to LOW.
+			if (Main.GraphicsQuality < GFX.ULTRA)
 			{
-				Main.GraphicsQuality = (GFX)((int)Main.GraphicsQuality + 1);
+				Main.GraphicsQuality++;
 
 				// On this device model ULTRA is skipped, so the step from HIGH wraps straight to
 				// LOW.
@@ -146,11 +145,11 @@ public partial class Menu : MonoBehaviour
 		// level and car; the car id is the level id minus one.
 		if (lvl_for_multiplayer > 0)
 		{
-			Main.current_level = levels[(int)lvl_for_multiplayer];
+			Main.current_level = levels[lvl_for_multiplayer];
 			Main.current_car_id = Main.current_level.id - 1;
 		}
 
-		StartCoroutine (UpdateGarage());
+		StartCoroutine (GoToRace());
 	}
 
 	IEnumerator StartRace()

@@ -18,8 +18,7 @@ public class MoonWitch : MonoBehaviour {
     Vector3 local_scale = trans.localScale;
     timer = 0f;
     start_time = Random.Range(3, 7);
-    int rand = Random.Range(0, 100);
-    if(rand < 50) {
+    if(Random.Range(0, 100) < 50) {
       dir = -1;
       local_scale.x = Mathf.Abs(local_scale.x);
       trans.localPosition = spawn_pos_right;

@@ -38,7 +38,7 @@ public class MyAdvertising : MonoBehaviour {
   bool is_rewarded_loaded;
 
   AdvPartner adv_partner;
-  int fyber_counter;
+  int unity_ads_counter;
 
   RewardType reward_type;
 
@@ -51,8 +51,7 @@ public class MyAdvertising : MonoBehaviour {
       AdMobInit();
     }
     // The integer Range excludes its max, so this yields 0 or 1, one value per partner.
-    int rnd = UnityEngine.Random.Range(0, 2);
-    adv_partner = (AdvPartner)rnd;
+    adv_partner = (AdvPartner)UnityEngine.Random.Range(0, 2);
     if(Menu.is_adv_show_interstitial) {
       ChartboostInit();
       UnityAdsInit();
@@ -230,16 +229,16 @@ public class MyAdvertising : MonoBehaviour {
     if(BridgePHP.sn == SN_PLATFORM.AMAZON) {
       adv_partner = AdvPartner.Charstboost;
     } else if(adv_partner == AdvPartner.UnityADS) {
-      if(fyber_counter == 0 || fyber_counter == 3) {
+      if(unity_ads_counter == 0 || unity_ads_counter == 3) {
         adv_partner = AdvPartner.Charstboost;
-				fyber_counter = 0;
+				unity_ads_counter = 0;
       } else {
         adv_partner = AdvPartner.UnityADS;
-        fyber_counter++;
+        unity_ads_counter++;
       }
     } else {
       adv_partner = AdvPartner.UnityADS;
-      fyber_counter++;
+      unity_ads_counter++;
     }
   }
 
@@ -336,19 +335,17 @@ public class MyAdvertising : MonoBehaviour {
   //--------UNITY ADS-----------
 
   public void UnityAdsInit() {
-    string info = null;
-    info = androidGameId;
     // Unity Ads is initialised only on Google Play and App Store, not Amazon.
     if(BridgePHP.sn == SN_PLATFORM.GOOGLE_PLAY || BridgePHP.sn == SN_PLATFORM.APP_STORE) {
-      if(string.IsNullOrEmpty(info)) {
+      if(string.IsNullOrEmpty(androidGameId)) {
         Main.DebugLogError("Failed to initialize Unity Ads. Game ID is null or empty.");
       } else if(!Advertisement.isSupported) {
         Main.DebugLog("Unable to initialize Unity Ads. Platform not supported.");
       } else if(Advertisement.isInitialized) {
         Main.DebugLog("Unity Ads is already initialized.");
       } else {
-        Main.DebugLog(string.Format("Initialize Unity Ads {0} using Game ID {1} with Test Mode {2}.", Advertisement.version, info, enableTestMode));
-        Advertisement.Initialize(info, enableTestMode);
+        Main.DebugLog(string.Format("Initialize Unity Ads {0} using Game ID {1} with Test Mode {2}.", Advertisement.version, androidGameId, enableTestMode));
+        Advertisement.Initialize(androidGameId, enableTestMode);
       }
     }
   }
