@@ -16,7 +16,7 @@ public class SceneBuilder
 	public static readonly string[] race_scenes = { "tutorial", "forest", "winter", "survive", "moon", "halloween" };
 	public float tap_seconds = 1.5f;
 
-	// The buttons each window holds (JOBS.md); "name@parent" puts one inside a part of the window.
+	// The buttons each window holds; "name@parent" puts one inside a part of the window.
 	static readonly string[] window_buttons =
 	{
 		"w_main_menu:main_play main_settings main_achievements main_achievements_big main_info main_reset game_exit main_music main_sound help main_facebook main_zd1 main_twitter main_rating main_credits google_play_rating google_play_achievements login_facebook facebook_friends facebook_exit twitter_init twitter_login twitter_logout about_main_logo@info_0",
@@ -84,11 +84,10 @@ public class SceneBuilder
 	{
 		Engine.AddScene("menu", BuildMenuScene);
 		Engine.AddScene("garage", BuildGarage);
-		foreach (string s in race_scenes) { string name = s; Engine.AddScene(name, () => BuildRace(name)); }
+		foreach (string name in race_scenes) Engine.AddScene(name, () => BuildRace(name));
 		Engine.RegisterPrefab("_MainData", BuildMainData);
-		foreach (string p in new[] { "help_point_big", "help_point_small", "upgrades_progress_split", "rating_surv_flag", "replay_line_gui" })
+		foreach (string name in new[] { "help_point_big", "help_point_small", "upgrades_progress_split", "rating_surv_flag", "replay_line_gui" })
 		{
-			string name = p;
 			Engine.RegisterPrefab(name, () => { GameObject go = new GameObject(name); go.AddComponent<MeshRenderer>(); return go; });
 		}
 	}
@@ -479,7 +478,6 @@ public class SceneBuilder
 		}).ToArray();
 		menu.donate_items_ios = menu.donate_items.Take(8).ToArray();
 		menu.donate_items_android_additional = menu.donate_items.Skip(8).ToArray();
-		menu.donate_items_android_additional = menu.donate_items.Skip(8).ToArray();
 
 		Transform ach = Obj("w_achiements").transform;
 		AchivType[] types = { AchivType.COMMON, AchivType.COMMON, AchivType.COMMON, AchivType.COMMON, AchivType.COMMON, AchivType.COMMON, AchivType.UPGRADE_ALL_CARS, AchivType.DECAL_TUNING };
@@ -555,7 +553,7 @@ public class SceneBuilder
 		if (p.Length == 0) return null;
 		switch (p[0])
 		{
-			case "key": return p.Length > 1 && Enum.TryParse(p[1], true, out KeyCode k) ? Key(k) : "no such key: " + (p.Length > 1 ? p[1] : "");
+			case "key": return p.Length > 1 ? Key(p[1]) : "no such key: ";
 			case "wait": Wait(float.Parse(p[1], CultureInfo.InvariantCulture)); return null;
 			case "pause": Pause(); return null;
 			case "resume": Resume(); return null;

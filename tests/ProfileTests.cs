@@ -4,10 +4,10 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class ProfileJobsTests
+public class ProfileTests
 {
 	static string Server => Environment.GetEnvironmentVariable("GAME_SERVER_SAVES");
-	static int Pref(string key, int def = 0) => Main.GET_SecurePlayersPrefs(key, def);
+	static int Pref(string key) => Main.GET_SecurePlayersPrefs(key, 0);
 	static void ServerCopy(string saves) => File.WriteAllText(Server, "{\"time\":\"2024-01-01 10:00:00\",\"saves\":" + saves + "}");
 	static readonly Color highlight = new Color32(215, 245, 210, 255);
 
@@ -21,7 +21,7 @@ public class ProfileJobsTests
 	}
 
 	[Fact]
-	public void Job18_SaveSync()
+	public void SaveSync()
 	{
 		Play.WithProgress(("l0", 100), ("co", 300), ("a1c", 5), ("isSound", 1), ("lang", 1), ("d3", 1));
 		ServerCopy("{\"co\":5000,\"l0\":40,\"l1\":60,\"a1c\":50}");
@@ -34,7 +34,7 @@ public class ProfileJobsTests
 		Assert.Equal("w_main_menu", Play.Window);
 		Assert.Equal((5000, 40, 60, 50), (Pref("co"), Pref("l0"), Pref("l1"), Pref("a1c")));
 		Assert.Equal((1, 1, 1, 1), (Pref("isSound"), Pref("lang"), Pref("d3"), Pref("is_notifications")));
-		Assert.True(Main.isSound == false && Translate.lang_id == 1);
+		Assert.True(!Main.isSound && Translate.lang_id == 1);
 		Play.Again();
 		Assert.Equal("w_main_menu", Play.Window);
 	}
@@ -94,7 +94,7 @@ public class ProfileJobsTests
 	}
 
 	[Fact]
-	public void Job19_ResetProfile()
+	public void ResetProfile()
 	{
 		var game = Play.WithProgress(("l0", 100), ("l1", 50), ("co", 900), ("c1", 1), ("a1c", 9), ("gf", 1), ("isMusic", 1), ("rm", 3),
 			("d2", 1), ("d4", 1), ("dis_adv", 33), ("amf", 2), ("pp4", 1));
@@ -109,7 +109,7 @@ public class ProfileJobsTests
 	}
 
 	[Fact]
-	public void Job20_Cheats()
+	public void Cheats()
 	{
 		var game = Play.WithProgress(("isFPS", 1), ("l0", 100), ("c1", 1), ("d2", 1), ("dis_adv", 33), ("gf", 3));
 		game.Taps("main_play");
@@ -140,7 +140,7 @@ public class ProfileJobsTests
 	}
 
 	[Fact]
-	public void Job21_RateMe()
+	public void RateMe()
 	{
 		var game = Play.WithProgress(("isFPS", 1), ("isLogs", 1), ("rm", 5));
 		game.Taps("main_play");
@@ -157,7 +157,7 @@ public class ProfileJobsTests
 	}
 
 	[Fact]
-	public void Job22_Background()
+	public void Background()
 	{
 		var game = Race(new[] { "main_play", "l1/lvl_1", "map_go", "butt_go" }, ("l0", 100));
 		game.Pause();
@@ -178,7 +178,7 @@ public class ProfileJobsTests
 	}
 
 	[Fact]
-	public void Job23_ScreenSizeFollowsTheAspectBands()
+	public void ScreenSizeFollowsTheAspectBands()
 	{
 		var game = Play.WithProgress(("l0", 100));
 		foreach (var (w, h, size, fov, min) in new[] { (1024, 768, 6.2f, 60, 7f), (1280, 800, 5.3f, 59, 5f), (1280, 720, 5f, 55, 5f), (2160, 1080, 4.8f, 55, 4.5f) })
@@ -195,7 +195,7 @@ public class ProfileJobsTests
 	}
 
 	[Fact]
-	public void Job24_PublicCalls()
+	public void PublicCalls()
 	{
 		var game = Play.WithProgress(("l0", 100), ("co", 10));
 		Menu.I.ShowMultiplayerWindow(true);
@@ -241,7 +241,7 @@ public class ProfileJobsTests
 	}
 
 	[Fact]
-	public void Job25_RaceBackground()
+	public void RaceBackground()
 	{
 		Race(new[] { "main_play", "l1/lvl_1", "map_go", "butt_go" }, ("l0", 100));
 		Assert.Equal(new[] { -20f, 260f }, Parts(MoveType.ground).Select(p => p.transform.position.z));
@@ -263,7 +263,7 @@ public class ProfileJobsTests
 	}
 
 	[Fact]
-	public void Job26_Witch()
+	public void Witch()
 	{
 		var game = Race(new[] { "main_play", "l22/lvl_1", "map_go", "car_next", "butt_go" }, ("l21", 100), ("l0", 100), ("c1", 1));
 		Transform witch = GameObject.Find("moon_witch").transform;

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class GarageJobsTests
+public class GarageTests
 {
 	// A profile with level 0 (and level 1) finished and the garage tutorial past, in the garage of level 1.
 	static SceneBuilder Garage(params (string, int)[] prefs)
@@ -26,7 +26,7 @@ public class GarageJobsTests
 	static int Coins => Menu.GetCoins();
 
 	[Fact]
-	public void Job08_Cars()
+	public void Cars()
 	{
 		var game = Garage(("co", 1500));
 		string screen = game.Taps("car_next");
@@ -44,7 +44,7 @@ public class GarageJobsTests
 	}
 
 	[Fact]
-	public void Job09_UpgradesAndDecals()
+	public void UpgradesAndDecals()
 	{
 		var game = Garage(("co", 450));
 		string screen = game.Taps("arm");
@@ -85,7 +85,7 @@ public class GarageJobsTests
 	}
 
 	[Fact]
-	public void Job10_GoToRace()
+	public void GoToRace()
 	{
 		var game = Garage();
 		Assert.Equal(5, Fuel.GetGlobalFuel());
@@ -99,7 +99,7 @@ public class GarageJobsTests
 	}
 
 	[Fact]
-	public void Job11_PauseInRace()
+	public void PauseInRace()
 	{
 		var game = Race();
 		AudioListener.volume = 0.5f;
@@ -121,7 +121,7 @@ public class GarageJobsTests
 	}
 
 	[Fact]
-	public void Job12_RaceEndWindows()
+	public void RaceEndWindows()
 	{
 		var game = Race(("co", 10));
 		Menu.I.ShowSaveFuelWindow(50);

@@ -2,13 +2,13 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class MenuJobsTests
+public class MenuTests
 {
 	static bool Loaded(string name) => Engine.SceneObjects().Exists(g => g.name == name);
 	static int Pref(string key) => Main.GET_SecurePlayersPrefs(key, -5);
 
 	[Fact]
-	public void Job1_Start()
+	public void Start()
 	{
 		var game = Play.Fresh();
 		Assert.True(Loaded("garage_camera"));
@@ -24,7 +24,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void Job2_MainMenuAndBack()
+	public void MainMenuAndBack()
 	{
 		var game = Play.WithProgress();
 		game.Taps("main_play");
@@ -41,7 +41,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void Job3_SettingsKeptAcrossARestart()
+	public void SettingsKeptAcrossARestart()
 	{
 		var game = Play.Fresh();
 		string s = game.Taps("notif_ok", "main_settings");
@@ -83,7 +83,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void Job4_Achievements()
+	public void Achievements()
 	{
 		var game = Play.WithProgress(("a0", 1), ("a2", 1), ("a5", 1), ("a3", 0));
 		Assert.Contains("achievements_count_label: 3/8", game.Taps("main_achievements"));
@@ -94,7 +94,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void Job5_HelpPages()
+	public void HelpPages()
 	{
 		var game = Play.WithProgress(("h1", 1));
 		string s = game.Taps("help");
@@ -112,7 +112,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void Job6_InfoAndAbout()
+	public void InfoAndAbout()
 	{
 		var game = Play.WithProgress(("isFPS", 1));
 		game.Taps("main_info");
@@ -130,7 +130,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void Job7_Map()
+	public void Map()
 	{
 		var game = Play.Fresh();
 		game.Taps("notif_ok", "main_play");

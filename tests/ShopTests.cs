@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
-public class ShopJobsTests
+public class ShopTests
 {
 	static SceneBuilder Garage(string store, params (string, int)[] prefs)
 	{
@@ -30,7 +30,7 @@ public class ShopJobsTests
 	}
 
 	[Fact]
-	public void Job13_DonateShop()
+	public void DonateShop()
 	{
 		var game = Garage("GOOGLE_PLAY", ("d4", 1));
 		game.Taps("donate_button");
@@ -50,7 +50,7 @@ public class ShopJobsTests
 	}
 
 	[Fact]
-	public void Job14_PaidPacksKeptAfterRestart()
+	public void PaidPacksKeptAfterRestart()
 	{
 		var game = Garage("GOOGLE_PLAY");
 		game.Taps("donate_button", "d4");
@@ -123,7 +123,7 @@ public class ShopJobsTests
 	}
 
 	[Fact]
-	public void Job15_RewardedVideos()
+	public void RewardedVideos()
 	{
 		var game = Garage("GOOGLE_PLAY", ("l1", 100), ("gf", 0), ("c1", 1), ("last_car", 1), ("last_car_bought", 1), ("rewarded_item_id", 2));
 		Adunion4Unity.icon_car_id = 2;
@@ -173,7 +173,7 @@ public class ShopJobsTests
 	}
 
 	[Fact]
-	public void Job16_AdsOnGarageReturnAndPromoOnce()
+	public void AdsOnGarageReturnAndPromoOnce()
 	{
 		var game = Garage("AMAZON");
 		chartboost_volumes.Clear();
@@ -257,7 +257,7 @@ public class ShopJobsTests
 	}
 
 	[Fact]
-	public void Job17_SpecialPacks()
+	public void SpecialPacks()
 	{
 		var game = Garage("GOOGLE_PLAY", ("l1att", 3));
 		Assert.True(Menu.is_starter_pack);
