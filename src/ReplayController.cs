@@ -35,7 +35,7 @@ public class ReplayController : MonoBehaviour
 		m.replay_text_invite_friends.SetActive(is_friends && replays.Count == 0 && Prime31.FacebookCombo.isSessionValid());
 		for (int i = 0; i < replays.Count; i++)
 		{
-			GameObject line = Instantiate(m.replay_line_gui) as GameObject;
+			GameObject line = Instantiate(m.replay_line_gui);
 			line.name = "replay_line_gui";
 			line.transform.SetParent(m.replay_lines_container.transform);
 			line.transform.localPosition = new Vector3(0, -0.6f * i, 0);

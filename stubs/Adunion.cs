@@ -85,8 +85,8 @@ public class AdVedioCallBack
 
 public class AdPayCallback
 {
-	static AdPayCallback inst;
-	public static AdPayCallback Instance => inst ??= new AdPayCallback();
+	static AdPayCallback instance;
+	public static AdPayCallback Instance => instance ??= new AdPayCallback();
 	Action<int> callback;
 
 	public void SetCallback(Action<int> callback) { this.callback = callback; }

@@ -77,13 +77,13 @@ public class BridgePHP : MonoBehaviour
 
 	// The server copy's keys are compared (the device may hold more: settings and purchases kept by a
 	// sync); a key missing counts as 0; a copy that does not parse differs (CheckSaveWindow then shows no window).
-	static bool SameSaves(string a, string b)
+	static bool SameSaves(string server_json, string device_json)
 	{
-		Dictionary<string, int> x;
-		try { x = JsonSerializer.Deserialize<Dictionary<string, int>>(a); } catch (JsonException) { return false; }
-		var y = JsonSerializer.Deserialize<Dictionary<string, int>>(b);
-		foreach (string key in x.Keys)
-			if (x.GetValueOrDefault(key) != y.GetValueOrDefault(key)) return false;
+		Dictionary<string, int> server;
+		try { server = JsonSerializer.Deserialize<Dictionary<string, int>>(server_json); } catch (JsonException) { return false; }
+		var device = JsonSerializer.Deserialize<Dictionary<string, int>>(device_json);
+		foreach (string key in server.Keys)
+			if (server.GetValueOrDefault(key) != device.GetValueOrDefault(key)) return false;
 		return true;
 	}
 
