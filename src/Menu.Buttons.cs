@@ -638,7 +638,7 @@ public partial class Menu : MonoBehaviour
 				UseCheat();
 				Main.DELETE_KeyPlayerPrefs("c" + Main.current_car_id.ToString());
 				foreach (var item in shop_items) Main.DELETE_KeyPlayerPrefs("c" + Main.current_car_id.ToString() + item.buy_button.name);
-				Car.SetHP(100);
+				Car.SetHP(Car.max_hp);
 				RefreshGarage();
 				break;
 			

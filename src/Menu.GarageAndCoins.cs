@@ -157,11 +157,11 @@ public partial class Menu : MonoBehaviour {
 		int last_hp = Car.Current.last_hp;
 		int current_hp = Car.GetHP(-1);
 		if (last_hp != 0 && current_hp < last_hp && !is_now_animating_hp) {
-			DrawHP(last_hp, 100);
+			DrawHP(last_hp, Car.max_hp);
 			StartCoroutine(AnimateHP(last_hp, current_hp, Main.current_car_id));
 		}
 		else {
-			DrawHP(current_hp, 100);
+			DrawHP(current_hp, Car.max_hp);
 		}
 		
 		// Writes PlayerPrefs to disk so the unlock and reward keys survive a crash.
@@ -207,7 +207,7 @@ public partial class Menu : MonoBehaviour {
 
             // The bar holds at last_hp through the pause; the next stage runs it down to current_hp.
             while ((Time.realtimeSinceStartup-start_time_pause) < 2.0f) {
-	            DrawHP(last_hp, 100);
+	            DrawHP(last_hp, Car.max_hp);
 				if (Time.frameCount % 30 == 0) SoundScript.PlaySound(SoundScript.Buy);
                 yield return null;
             }
@@ -217,7 +217,7 @@ public partial class Menu : MonoBehaviour {
 		while ((Time.realtimeSinceStartup-start_time) < 1.2f) {
 			float procent = (Time.realtimeSinceStartup - start_time) / 1.2f;
 			float hp_animation = Mathf.Lerp(last_hp, current_hp, procent);
-			DrawHP((int)hp_animation, 100);
+			DrawHP((int)hp_animation, Car.max_hp);
 			yield return null;
 		}
 		// Cleared only when the coroutine ends; if it is stopped early the flag stays set and

@@ -34,7 +34,7 @@ public partial class Menu : MonoBehaviour
 				if (Input.GetKeyDown(KeyCode.X))
 				{
 					Main.DELETE_KeyPlayerPrefs("co");
-					Car.SetHP(100, -1);
+					Car.SetHP(Car.max_hp, -1);
 					Main.DebugLog("Delete coins");
 				}
 			}

@@ -25,16 +25,16 @@ public partial class Menu : MonoBehaviour
 			Init();
 		}
 			
-		GFX gfx_temp = GFX.HIGH;
-		if (Application.isEditor) gfx_temp = GFX.ULTRA;
+		GFX gfx_default = GFX.HIGH;
+		if (Application.isEditor) gfx_default = GFX.ULTRA;
 		// The "GFX" pref defaults to HIGH on devices and ULTRA in the editor.
-		int gfx_quality = Main.GET_SecurePlayersPrefs("GFX", (int)gfx_temp);
+		int gfx_quality = Main.GET_SecurePlayersPrefs("GFX", (int)gfx_default);
 		// On Steam the quality level comes from QualitySettings instead of the pref. Any level
 		// above ULTRA is replaced by the default.
 		if (BridgePHP.sn == SN_PLATFORM.PC_STEAM) 
 		{
 			gfx_quality = QualitySettings.GetQualityLevel();
-			if (gfx_quality > (int)GFX.ULTRA) gfx_quality = (int)gfx_temp;
+			if (gfx_quality > (int)GFX.ULTRA) gfx_quality = (int)gfx_default;
 		}
 		// Values above ULTRA are not applied, so Main.GraphicsQuality keeps its current value before
 		// SetGraphicsSettings runs.
